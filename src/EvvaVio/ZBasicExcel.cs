@@ -6,6 +6,7 @@ using NPOI.SS.Util;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml;
+using HorizontalAlignment = NPOI.SS.UserModel.HorizontalAlignment;
 
 namespace EvvaVio
 {

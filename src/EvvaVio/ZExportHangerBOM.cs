@@ -13,6 +13,7 @@ using NPOI.POIFS.FileSystem;
 using NPOI.XSSF.UserModel;
 using NPOI.SS.UserModel;
 using NPOI.SS.Util;
+using BorderStyle = NPOI.SS.UserModel.BorderStyle;
 
 namespace EvvaVio
 {
