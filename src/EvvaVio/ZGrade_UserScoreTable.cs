@@ -124,6 +124,7 @@ namespace EvvaVio
                         ScoreTable.m_Sheet = null;
                         ScoreTable.m_nColumnCount = 10;
                         ScoreTable.m_ColumnStyle = m_ColumnStyle;
+                        ScoreTable.m_TitleStyle = m_TitleStyle;
                         ScoreTable.m_LeftTopAlignmentStyle = m_LeftTopAlignmentStyle;
                         ScoreTable.m_LeftTopAlignmentStyle_Error = m_LeftTopAlignmentStyle_Error;
                         ScoreTable.m_LeftCenterAlignmentStyle = m_LeftCenterAlignmentStyle;
