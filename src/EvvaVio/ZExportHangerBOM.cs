@@ -48,12 +48,10 @@ namespace EvvaVio
             
             // ColumnNames Style
             IFont gFont = m_XSWorkbook.CreateFont();
-            // NPOI FontHeight is in twentieths of a point, so 10 here is a very small font, not 10
-            // pt.
-            gFont.FontHeight = 10;
+            gFont.FontHeightInPoints = 10;
             gFont.Boldweight = (short) NPOI.SS.UserModel.FontBoldWeight.Normal;
             IFont gBoldFont = m_XSWorkbook.CreateFont();
-            gBoldFont.FontHeight = 10;
+            gBoldFont.FontHeightInPoints = 10;
             gBoldFont.Boldweight = (short)NPOI.SS.UserModel.FontBoldWeight.Bold;
             gBoldFont.Color = IndexedColors.LightYellow.Index;
 
