@@ -25,5 +25,21 @@ namespace ApiExcel.Tests
                 Assert.Equal(6, Cell(sheet, 3, 3).NumericCellValue);
             }
         }
+
+        [Fact]
+        public void ExportSkeletonBOM_KeepsTextThatIsNotAWholeNumber()
+        {
+            using (Workspace ws = new Workspace())
+            {
+                string sXml = ws.Xml("skeleton.xml", "<Sheet>骨架</Sheet>" + Columns("序号", "名称", "类型", "数量") +
+                    "<Items><Item><序号>1a</序号><名称>立柱</名称><类型>H型钢</类型><数量>2.5</数量></Item></Items>");
+
+                Program.ExportSkeletonBOM(sXml + "^" + ws.PathOf("out.xls"));
+
+                ISheet sheet = Read(ws.PathOf("out.xls")).GetSheet("骨架");
+                Assert.Equal("1a", Cell(sheet, 2, 0).StringCellValue);
+                Assert.Equal("2.5", Cell(sheet, 2, 3).StringCellValue);
+            }
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using NPOI.SS.UserModel;
 
 namespace ApiExcel.Tests
@@ -64,6 +65,11 @@ namespace ApiExcel.Tests
         public static ICell Cell(ISheet i_Sheet, int i_nRow, int i_nColumn)
         {
             return i_Sheet.GetRow(i_nRow).GetCell(i_nColumn);
+        }
+
+        public static string[] Merged(ISheet i_Sheet)
+        {
+            return Enumerable.Range(0, i_Sheet.NumMergedRegions).Select(i => i_Sheet.GetMergedRegion(i).FormatAsString()).ToArray();
         }
 
         public void Dispose()
