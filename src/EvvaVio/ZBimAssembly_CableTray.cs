@@ -162,9 +162,8 @@ namespace EvvaVio
                             }
                         }
 
-                        // An empty Items list means no row exists at nMergeStartRow, so GetRow
-                        // returns null here.
-                        ICell cell = this.m_Sheet.GetRow(nMergeStartRow).GetCell(1);
+                        // An empty Items list leaves no row at nMergeStartRow, so it is created here.
+                        ICell cell = (this.m_Sheet.GetRow(nMergeStartRow) ?? CreateRow(nMergeStartRow)).GetCell(1);
                         cell.SetCellValue(sCategory);
                         cell.CellStyle = m_LeftTopAlignmentStyle;   //set style
 
@@ -196,12 +195,13 @@ namespace EvvaVio
             }
 
             //generate spread sheet for table data and excel save
-            m_Sheet.SetAutoFilter(new CellRangeAddress(1, nRow, 1, 9));
+            m_Sheet.SetAutoFilter(new CellRangeAddress(1, nRow - 1, 1, 9));
 
             // Write the output
-            FileStream stream = new FileStream(i_sOutputPath, FileMode.Create, FileAccess.ReadWrite);
-            m_HSWorkbook.Write(stream);
-            stream.Close();
+            using (FileStream stream = new FileStream(i_sOutputPath, FileMode.Create, FileAccess.ReadWrite))
+            {
+                m_HSWorkbook.Write(stream);
+            }
         }
     }
 }

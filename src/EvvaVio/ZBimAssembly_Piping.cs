@@ -178,9 +178,8 @@ namespace EvvaVio
                             }
                         }
 
-                        // Needs at least one item, else the row is missing and GetRow returns
-                        // null.
-                        ICell cell = this.m_Sheet.GetRow(nMergeStartRow).GetCell(1);
+                        // With no items the row is missing, so it is created here.
+                        ICell cell = (this.m_Sheet.GetRow(nMergeStartRow) ?? CreateRow(nMergeStartRow)).GetCell(1);
                         cell.SetCellValue(sCategory);
                         cell.CellStyle = m_LeftTopAlignmentStyle;   //set style
 
@@ -211,12 +210,13 @@ namespace EvvaVio
             }
 
             //generate spread sheet for table data and excel save
-            m_Sheet.SetAutoFilter(new CellRangeAddress(1, nRow, 1, 9));
+            m_Sheet.SetAutoFilter(new CellRangeAddress(1, nRow - 1, 1, 10));
 
             // Write the output
-            FileStream stream = new FileStream(i_sOutputPath, FileMode.Create, FileAccess.ReadWrite);
-            m_HSWorkbook.Write(stream);
-            stream.Close();
+            using (FileStream stream = new FileStream(i_sOutputPath, FileMode.Create, FileAccess.ReadWrite))
+            {
+                m_HSWorkbook.Write(stream);
+            }
         }
     }
 }

@@ -33,10 +33,9 @@ namespace EvvaVio
         /// </summary>
         public void Export(string i_sXMLPath, string i_sOutputPath, string i_sTemplatePath, int i_nExportUnit, int i_nExportTotal, int i_nExportProduct, int i_nIsAkalm)
         {
-            // The template stream is opened for read and write and is not closed here. If the
-            // XSSFWorkbook load fails, the message is shown and m_XSWorkbook keeps whatever value
-            // it had, so the style calls below run against that.
-            FileStream gTemplateFileStream = new FileStream(i_sTemplatePath, FileMode.Open, FileAccess.ReadWrite); 
+            // The template is only read, and closed once loaded. If the XSSFWorkbook load fails,
+            // the message is shown and the error is passed on to the caller.
+            FileStream gTemplateFileStream = new FileStream(i_sTemplatePath, FileMode.Open, FileAccess.Read); 
             try
             {
                 m_XSWorkbook = new XSSFWorkbook(gTemplateFileStream);
@@ -44,6 +43,11 @@ namespace EvvaVio
             catch (Exception exp)
             {
                  MessageBox.Show(exp.Message);
+                 throw;
+            }
+            finally
+            {
+                gTemplateFileStream.Close();
             }
             
             // ColumnNames Style
@@ -96,9 +100,8 @@ namespace EvvaVio
             m_LeftNormalStyle.BorderRight = BorderStyle.Thin;
             m_LeftNormalStyle.SetFont(gFont);
             
-            // Each sheet is filled inside its own try, so an error in one, such as a missing XML
-            // element or sheet, leaves that sheet partly written and the others still run. The
-            // output file is written in every case.
+            // Each sheet is filled inside its own try. An error in one, such as a missing XML
+            // element or sheet, is passed on to the caller and no output file is written.
             if (i_nExportUnit == 1)
             {
                 try
@@ -107,6 +110,7 @@ namespace EvvaVio
                 }
                 catch (System.Exception exp)
                 {
+                    throw;
                 }
             }
 
@@ -118,6 +122,7 @@ namespace EvvaVio
                 }
                 catch (System.Exception exp)
                 {
+                    throw;
                 }
             }
             if (i_nExportProduct == 1)
@@ -128,14 +133,15 @@ namespace EvvaVio
                 }
                 catch (System.Exception exp)
                 {
+                    throw;
                 }
             }
 
-            // FileMode.Create overwrites an existing output file. If Write throws, the stream is
-            // left open.
-            FileStream gFileStream = new FileStream(i_sOutputPath, FileMode.Create, FileAccess.ReadWrite);
-            m_XSWorkbook.Write(gFileStream);
-            gFileStream.Close();
+            // FileMode.Create overwrites an existing output file.
+            using (FileStream gFileStream = new FileStream(i_sOutputPath, FileMode.Create, FileAccess.ReadWrite))
+            {
+                m_XSWorkbook.Write(gFileStream);
+            }
         }
 
         /// <summary>

@@ -202,6 +202,7 @@ namespace EvvaVio
                 }
                 catch (System.Exception exp)
                 {
+                    throw;
                 }
             }
 
@@ -366,9 +367,10 @@ namespace EvvaVio
 
             if (i_sOutputPath.Length != 0)
             {
-                FileStream gFileStream = new FileStream(i_sOutputPath, FileMode.Create, FileAccess.ReadWrite);
-                m_HSWorkbook.Write(gFileStream);
-                gFileStream.Close();
+                using (FileStream gFileStream = new FileStream(i_sOutputPath, FileMode.Create, FileAccess.ReadWrite))
+                {
+                    m_HSWorkbook.Write(gFileStream);
+                }
             }
 
         }

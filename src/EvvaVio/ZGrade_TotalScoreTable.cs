@@ -314,8 +314,8 @@ namespace EvvaVio
             // Root/Template is required; a missing node throws here.
             templateRow2.GetCell(0).SetCellValue(templateNode.InnerText);
             templateRow2.GetCell(0).CellStyle = m_LeftTopAlignmentStyle;
-            // The merge spans m_nColumnCount + 1 columns, from 0 to m_nColumnCount inclusive.
-            m_Sheet.AddMergedRegion(new CellRangeAddress(nStartRowIndex - 1, nStartRowIndex - 1, 0, m_nColumnCount));
+            // The merge spans the table's columns, 0 to m_nColumnCount - 1.
+            m_Sheet.AddMergedRegion(new CellRangeAddress(nStartRowIndex - 1, nStartRowIndex - 1, 0, m_nColumnCount - 1));
 
             CreateRow(nStartRowIndex++);
 
@@ -343,9 +343,10 @@ namespace EvvaVio
             timeRow2.GetCell(0).CellStyle = m_LeftTopAlignmentStyle;
 
             //保存文件
-            FileStream outstream = new System.IO.FileStream(i_sOutputPath, FileMode.Create, FileAccess.ReadWrite);
-            m_HSWorkbook.Write(outstream);
-            outstream.Close();
+            using (FileStream outstream = new System.IO.FileStream(i_sOutputPath, FileMode.Create, FileAccess.ReadWrite))
+            {
+                m_HSWorkbook.Write(outstream);
+            }
         }
     }
 }

@@ -136,9 +136,10 @@ namespace EvvaVio
             }
 
 			//保存文件
-			FileStream outstream = new System.IO.FileStream(i_sOutputPath, FileMode.Create, FileAccess.ReadWrite);
-			m_HSWorkbook.Write(outstream);
-			outstream.Close();
+			using (FileStream outstream = new System.IO.FileStream(i_sOutputPath, FileMode.Create, FileAccess.ReadWrite))
+			{
+				m_HSWorkbook.Write(outstream);
+			}
 		}
     }
 }

@@ -104,6 +104,21 @@ namespace ApiExcel.Tests
         }
 
         [Fact]
+        public void CategoryWithoutItems_StillGetsItsNameAndBlock()
+        {
+            using (Workspace ws = new Workspace())
+            {
+                Assert.Equal(1, Program.Cabletray(TrayXml(ws, Category("空", "")) + "^" + ws.PathOf("tray.xls")));
+                Assert.Equal(1, Program.Piping(PipingXml(ws) + "^" + ws.PathOf("piping.xls")));
+
+                ISheet tray = Read(ws.PathOf("tray.xls")).GetSheet("桥架");
+                Assert.Equal("空", Cell(tray, 2, 1).StringCellValue);
+                Assert.Equal(new[] { "A1:J1", "B3:B18", "C3:C18" }, Merged(tray));
+                Assert.Equal("管道", Cell(Read(ws.PathOf("piping.xls")).GetSheet("管道"), 2, 1).StringCellValue);
+            }
+        }
+
+        [Fact]
         public void Piping_ItemWithoutAField_StopsTheExport()
         {
             using (Workspace ws = new Workspace())

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Xml;
 using NPOI.SS.UserModel;
 using Xunit;
 using static ApiExcel.Tests.Workspace;
@@ -72,6 +73,18 @@ namespace ApiExcel.Tests
                 Assert.Equal("D10*G10", Formula(product, 9, 7));
                 Assert.Equal("SUM(F9:F10)", Formula(product, 10, 5));
                 Assert.Equal("SUM(H9:H10)", Formula(product, 10, 7));
+            }
+        }
+
+        [Fact]
+        public void ExportHangerBOM_XmlThatFailsToParse_IsPassedOnAndWritesNothing()
+        {
+            using (Workspace ws = new Workspace())
+            {
+                File.WriteAllText(ws.PathOf("bad.xml"), "<Root><DetailViews>");
+
+                Assert.Throws<XmlException>(() => Export(ws, ws.PathOf("bad.xml"), "1^1^1^1"));
+                Assert.False(File.Exists(ws.PathOf("out.xlsx")));
             }
         }
 
