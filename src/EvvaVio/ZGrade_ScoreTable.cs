@@ -33,7 +33,7 @@ namespace EvvaVio
             IRow row = m_Sheet.CreateRow(i_nRow);
             for (int i = 0; i < 20; i++)
             {
-                ICell cell = row.CreateCell(i);
+                row.CreateCell(i);
             }
             return row;
         }
@@ -58,54 +58,54 @@ namespace EvvaVio
             m_Sheet = m_HSWorkbook.CreateSheet(sheetNode.InnerText);
 
             XmlNode config_LimitLevelNode = xDoc.SelectSingleNode("Root/LimitAtElementGroupLevel");
-            int nLimitLiveNodeVal = 0;
+            int nLimitLevel = 0;
             // A missing or unparsable LimitAtElementGroupLevel leaves the value 0, which selects
             // the detailed layout. A missing node throws.
-            int.TryParse(config_LimitLevelNode.InnerText, out nLimitLiveNodeVal);
+            int.TryParse(config_LimitLevelNode.InnerText, out nLimitLevel);
 
-            // b true gives the compact layout: title, a sequence column, a footer total and
-            // pictures below the table. b false gives labelled header rows at the top, error
+            // bCompact true gives the compact layout: title, a sequence column, a footer total
+            // and pictures below the table. false gives labelled header rows at the top, error
             // highlighting and pictures to the right.
-            bool b = nLimitLiveNodeVal == 1 ? true : false;
+            bool bCompact = nLimitLevel == 1;
 
             // Title
-            int nCurrerntRow = 0;
-            if ( b == true)
+            int nCurrentRow = 0;
+            if (bCompact)
             {
-                XmlNode tileNode = xDoc.SelectSingleNode("Root/Title");
-                IRow titleNamesRow = CreateRow(nCurrerntRow++);
+                XmlNode titleNode = xDoc.SelectSingleNode("Root/Title");
+                IRow titleNamesRow = CreateRow(nCurrentRow++);
                 // The merge is fixed to row 0, columns A to D, which holds because the title is
                 // always the first row in this layout.
                 m_Sheet.AddMergedRegion(new CellRangeAddress(0, 0, 0, 3));
                 ICell titleCell = titleNamesRow.GetCell(0);
-                titleCell.SetCellValue(tileNode.InnerText);
+                titleCell.SetCellValue(titleNode.InnerText);
                 titleCell.CellStyle = m_TitleStyle;
             }
 
-            if (b == false)
+            if (!bCompact)
             {
                 XmlNode templNode = xDoc.SelectSingleNode("Root/Template");
-                IRow templateNamesRow = CreateRow(nCurrerntRow++);
+                IRow templateNamesRow = CreateRow(nCurrentRow++);
                 templateNamesRow.GetCell(0).SetCellValue("[样卷]");
                 templateNamesRow.GetCell(0).CellStyle = m_ColumnStyle;
                 templateNamesRow.GetCell(3).SetCellValue(templNode.InnerText);
                 templateNamesRow.GetCell(3).CellStyle = m_LeftTopAlignmentStyle;
             }
 
-            if (b == false)
+            if (!bCompact)
             {
                 XmlNode configNode = xDoc.SelectSingleNode("Root/Config");
-                IRow configNamesRow = CreateRow(nCurrerntRow++);
+                IRow configNamesRow = CreateRow(nCurrentRow++);
                 configNamesRow.GetCell(0).SetCellValue("[评分标准]");
                 configNamesRow.GetCell(0).CellStyle = m_ColumnStyle;
                 configNamesRow.GetCell(3).SetCellValue(configNode.InnerText);
                 configNamesRow.GetCell(3).CellStyle = m_LeftTopAlignmentStyle;
             }
             
-            if (b == false)
+            if (!bCompact)
             {
                 XmlNode fullNode = xDoc.SelectSingleNode("Root/TotalScore");
-                IRow fullScoreRow = CreateRow(nCurrerntRow++);
+                IRow fullScoreRow = CreateRow(nCurrentRow++);
                 fullScoreRow.GetCell(0).SetCellValue("满分");
                 fullScoreRow.GetCell(0).CellStyle = m_ColumnStyle;
                 // double.Parse uses the current culture and throws on an empty or non-numeric
@@ -114,51 +114,50 @@ namespace EvvaVio
                 fullScoreRow.GetCell(3).CellStyle = m_LeftTopAlignmentStyle;
             }
 
-            if (b == false)
+            if (!bCompact)
             {
                 XmlNode realScoreNode = xDoc.SelectSingleNode("Root/RealScore");
-                IRow realScoreRow = CreateRow(nCurrerntRow++);
+                IRow realScoreRow = CreateRow(nCurrentRow++);
                 realScoreRow.GetCell(0).SetCellValue("得分");
                 realScoreRow.GetCell(0).CellStyle = m_ColumnStyle;
                 realScoreRow.GetCell(3).SetCellValue(double.Parse(realScoreNode.InnerText));
                 realScoreRow.GetCell(3).CellStyle = m_LeftTopAlignmentStyle;
             }
 
-            if (b == false)
+            if (!bCompact)
             {
-                IRow timeRow = CreateRow(nCurrerntRow++);
+                IRow timeRow = CreateRow(nCurrentRow++);
                 timeRow.GetCell(0).SetCellValue("[时间日期]");
                 timeRow.GetCell(0).CellStyle = m_ColumnStyle;
-                ICell gAnswerImageCell = timeRow.GetCell(3);
+                ICell gTimeCell = timeRow.GetCell(3);
                 DateTime time = DateTime.Now;
                 // The timestamp is written as text in the current culture's format, not as an
                 // Excel date.
-                gAnswerImageCell.SetCellValue(time.ToString());
+                gTimeCell.SetCellValue(time.ToString());
                 timeRow.GetCell(3).CellStyle = m_LeftTopAlignmentStyle;
             }
 
-            if (b == true)
+            if (bCompact)
             {
-                IRow blankRow = CreateRow(nCurrerntRow++);
+                IRow blankRow = CreateRow(nCurrentRow++);
                 blankRow.GetCell(3).SetCellValue("密码编号:(学生名称)");
                 blankRow.GetCell(3).CellStyle = m_LeftTopAlignmentStyle;
             }
 
-            if (b == false)
+            if (!bCompact)
             {
                 // Pads the header block so that the column-name row falls at zero-based row 15,
-                // after rows 0 to 13 and one blank row, whatever headers came before. The loop
-                // bound i is not incremented; the loop ends because nCurrerntRow and i start
-                // together and the loop only advances nCurrerntRow.
-                for (int i = nCurrerntRow; i < 14; i++)
+                // after rows 0 to 13 and one blank row, whatever headers came before. i and
+                // nCurrentRow start equal and advance together.
+                for (int i = nCurrentRow; i < 14; i++)
                 {
-                    CreateRow(nCurrerntRow++);
+                    CreateRow(nCurrentRow++);
                 }
             }
 
-            if (b == false)
+            if (!bCompact)
             {
-                CreateRow(nCurrerntRow++);
+                CreateRow(nCurrentRow++);
             }
 
 
@@ -172,10 +171,10 @@ namespace EvvaVio
                 // drops the last Column.
                 m_nColumnCount = gColumnList.Count;
 
-                IRow gColumnNamesRow = CreateRow(nCurrerntRow++);
+                IRow gColumnNamesRow = CreateRow(nCurrentRow++);
                 gColumnNamesRow.Height = 300;
                 int nCellIndex = 0;
-                if (b == true)
+                if (bCompact)
                 {
                     gColumnNamesRow.GetCell(0).SetCellValue("序号");
                     gColumnNamesRow.GetCell(0).CellStyle = m_ColumnStyle;
@@ -214,7 +213,7 @@ namespace EvvaVio
                 if (gRowList != null)
                 {
                     int nOffset = 0;
-                    if (b == true)
+                    if (bCompact)
                     {
                         nOffset = 1;
                     }
@@ -222,8 +221,8 @@ namespace EvvaVio
                     int nSeq = 1;
                     foreach (XmlNode gRowNode in gRowList)
                     {
-                        IRow gContentRow = CreateRow(nCurrerntRow++);
-                        if (b == true)
+                        IRow gContentRow = CreateRow(nCurrentRow++);
+                        if (bCompact)
                         {
                             gContentRow.GetCell(0).SetCellValue(nSeq);
                             ++nSeq;
@@ -269,7 +268,7 @@ namespace EvvaVio
                             }
                         }
 
-                        if (b == false)
+                        if (!bCompact)
                         {
                             for (int i = 0; i < m_nColumnCount; i++)
                             {
@@ -290,10 +289,10 @@ namespace EvvaVio
                 }
             }
 
-            if (b == true)
+            if (bCompact)
             {
-                CreateRow(nCurrerntRow++);
-                IRow rowFooter = CreateRow(nCurrerntRow++);
+                CreateRow(nCurrentRow++);
+                IRow rowFooter = CreateRow(nCurrentRow++);
                 // caption
                 rowFooter.GetCell(1).SetCellValue("总分");
                 rowFooter.GetCell(1).CellStyle = m_LeftTopAlignmentStyle;
@@ -308,30 +307,29 @@ namespace EvvaVio
                 rowFooter.GetCell(3).SetCellValue(double.Parse(realScoreNode.InnerText));
                 rowFooter.GetCell(3).CellStyle = m_LeftTopAlignmentStyle;
 
-                // The row after the footer is created but nCurrerntRow is not advanced, so the
+                // The row after the footer is created but nCurrentRow is not advanced, so the
                 // compact-layout pictures anchor on that row.
-                CreateRow(nCurrerntRow);
+                CreateRow(nCurrentRow);
             }
 
 
 
             
-            // The same offsets are passed for all three pictures. What they mean depends on
-            // InsertPicture.
-            double nPicOffsetX = 264.5;
-            double nPicOffsetY = 248;
+            // All three pictures are scaled to the same target size in pixels.
+            double dPicWidth = 264.5;
+            double dPicHeight = 248;
 
             // sample image
-            string tempalteImagePath = xDoc.SelectSingleNode("Root/Tempate_Image").InnerText;
-            if (File.Exists(tempalteImagePath))
+            string templateImagePath = xDoc.SelectSingleNode("Root/Tempate_Image").InnerText;
+            if (File.Exists(templateImagePath))
             {
-                if (b == true)
+                if (bCompact)
                 {
-                    InsertPicture(m_Sheet, nCurrerntRow, 0, nPicOffsetX, nPicOffsetY, tempalteImagePath);
+                    InsertPicture(m_Sheet, nCurrentRow, 0, dPicWidth, dPicHeight, templateImagePath);
                 }
                 else
                 {
-                    InsertPicture(m_Sheet, 0, 5, nPicOffsetX, nPicOffsetY, tempalteImagePath);
+                    InsertPicture(m_Sheet, 0, 5, dPicWidth, dPicHeight, templateImagePath);
                 }
             }
 
@@ -339,13 +337,13 @@ namespace EvvaVio
             string onlyErrorImagePath = xDoc.SelectSingleNode("Root/OnlyError_Image").InnerText;
             if (File.Exists(onlyErrorImagePath))
             {
-                if (b == true)
+                if (bCompact)
                 {
-                    InsertPicture(m_Sheet, nCurrerntRow, 2, nPicOffsetX, nPicOffsetY, onlyErrorImagePath);
+                    InsertPicture(m_Sheet, nCurrentRow, 2, dPicWidth, dPicHeight, onlyErrorImagePath);
                 }
                 else
                 {
-                    InsertPicture(m_Sheet, 0, 11, nPicOffsetX, nPicOffsetY, onlyErrorImagePath);
+                    InsertPicture(m_Sheet, 0, 11, dPicWidth, dPicHeight, onlyErrorImagePath);
                 }
             }
 
@@ -353,13 +351,13 @@ namespace EvvaVio
             string answerImagePath = xDoc.SelectSingleNode("Root/Paper_Image").InnerText;
             if (File.Exists(answerImagePath))
             {
-                if (b == true)
+                if (bCompact)
                 {
-                    InsertPicture(m_Sheet, nCurrerntRow, 3, nPicOffsetX, nPicOffsetY, answerImagePath);
+                    InsertPicture(m_Sheet, nCurrentRow, 3, dPicWidth, dPicHeight, answerImagePath);
                 }
                 else
                 {
-                    InsertPicture(m_Sheet, 0, 17, nPicOffsetX, nPicOffsetY, answerImagePath);
+                    InsertPicture(m_Sheet, 0, 17, dPicWidth, dPicHeight, answerImagePath);
                 }
             }
 
