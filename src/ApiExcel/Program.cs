@@ -43,8 +43,8 @@ namespace ApiExcel
         public static int GradeUserScore(string i_sParameter)
         {
             string[] aParameter = i_sParameter.Replace('?', ' ').Split(new char[] { '^' });
-            EvvaVio.ZGrade_UserScoreTable Grade_UserScorTable = new EvvaVio.ZGrade_UserScoreTable();
-            Grade_UserScorTable.Export(aParameter[0], aParameter[1]);
+            EvvaVio.ZGrade_UserScoreTable Grade_UserScoreTable = new EvvaVio.ZGrade_UserScoreTable();
+            Grade_UserScoreTable.Export(aParameter[0], aParameter[1]);
             return 1;
         }
 
@@ -86,12 +86,12 @@ namespace ApiExcel
             EvvaVio.ZExportHangerBOM Hanger_BOM = new EvvaVio.ZExportHangerBOM();
             // Fields 3 to 6 must be integer text; int.Parse throws FormatException otherwise, and
             // fewer than seven fields throws IndexOutOfRangeException.
-            int nFinalScheduleBarIndex = int.Parse(aParameter[3]);
-            int nTotalIndex = int.Parse(aParameter[4]);
-            int nStartScheduleBarIndex = int.Parse(aParameter[5]);
-            int nFrameIndex = int.Parse(aParameter[6]);
+            int nExportUnit = int.Parse(aParameter[3]);
+            int nExportTotal = int.Parse(aParameter[4]);
+            int nExportProduct = int.Parse(aParameter[5]);
+            int nIsAkalm = int.Parse(aParameter[6]);
 
-            Hanger_BOM.Export(aParameter[1], aParameter[0], aParameter[2], nFinalScheduleBarIndex, nTotalIndex, nStartScheduleBarIndex, nFrameIndex);
+            Hanger_BOM.Export(aParameter[1], aParameter[0], aParameter[2], nExportUnit, nExportTotal, nExportProduct, nIsAkalm);
             return 1;
         }
         
