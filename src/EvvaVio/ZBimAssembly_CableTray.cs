@@ -139,10 +139,10 @@ namespace EvvaVio
 
                                 try
                                 {
-                                    string Length2 = itemNode.SelectSingleNode("Count").InnerText;
-                                    if (Length2.Length > 0)
+                                    string Count = itemNode.SelectSingleNode("Count").InnerText;
+                                    if (Count.Length > 0)
                                     {
-                                        row.GetCell(7).SetCellValue(int.Parse(Length2));
+                                        row.GetCell(7).SetCellValue(int.Parse(Count));
                                         row.GetCell(7).CellStyle = m_LeftCenterAlignmentStyle;
                                     }
                                 }
@@ -176,7 +176,7 @@ namespace EvvaVio
                             // The picture spans column 2 from the category's first row down 16
                             // rows, matching the minimum block height set below.
                             IClientAnchor anchor = drawing.CreateAnchor(5, 20, 994, 0, 2, nMergeStartRow, 2, nMergeStartRow+16);
-                            IPicture pict = drawing.CreatePicture(anchor, pictureIdx);
+                            drawing.CreatePicture(anchor, pictureIdx);
                         }
 
                         // Each category takes at least 16 rows so the picture fits: 3 items

@@ -192,7 +192,7 @@ namespace EvvaVio
                             // The anchor covers column 2 for 16 rows from the category start, the
                             // same as the minimum block height.
                             IClientAnchor anchor = drawing.CreateAnchor(5, 20, 994, 0, 2, nMergeStartRow, 2, nMergeStartRow + 16);
-                            IPicture pict = drawing.CreatePicture(anchor, pictureIdx);
+                            drawing.CreatePicture(anchor, pictureIdx);
                         }
 
                         // Pads short categories to 16 rows: 5 items starting at row 20 move nRow

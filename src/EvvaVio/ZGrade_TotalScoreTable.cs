@@ -197,11 +197,11 @@ namespace EvvaVio
                         int pictureIdx = m_HSWorkbook.AddPicture(bytes, PictureType.JPEG);
 
                         //设置第一张图
-                        IDrawing patriarch2 = m_Sheet.CreateDrawingPatriarch();
+                        IDrawing patriarch = m_Sheet.CreateDrawingPatriarch();
                         // The picture spans columns 1 to 5 and 21 rows from i_nStaRow; rows below
                         // are still written, so they sit under the image.
-                        IClientAnchor anchor2 = patriarch2.CreateAnchor(5, 20, 1000, 100, 1, i_nStaRow, 5, i_nStaRow + 21);
-                        IPicture pict2 = patriarch2.CreatePicture(anchor2, pictureIdx);
+                        IClientAnchor anchor = patriarch.CreateAnchor(5, 20, 1000, 100, 1, i_nStaRow, 5, i_nStaRow + 21);
+                        patriarch.CreatePicture(anchor, pictureIdx);
                     }
                 }
             }
