@@ -225,10 +225,9 @@ namespace EvvaVio
                 {
                     int nRow = 1;
                     // nStartRow is the zero-based index of the first item row. Used as a 1-based
-                    // Excel number, it lands on that row itself because the index points one past
-                    // the header. For example, with title at index 6 and header at 7, the first
-                    // item is at index 8, which is Excel row 9, and nStartRow is 8, so the sum
-                    // would start at G8, the header row.
+                    // Excel number, it names the row above it, the header row. For example,
+                    // with title at index 6 and header at 7, the first item is at index 8, which
+                    // is Excel row 9, and nStartRow is 8, so the sum starts at G8, the header row.
                     int nStartRow = nCurrentRow;
                     foreach (XmlNode gItemNode in gItemList)
                     {
@@ -289,7 +288,7 @@ namespace EvvaVio
                     gWeightCell2.SetCellFormula(sFormula3);
 
                     // 创建换行.
-                    IRow gOddIndexRow = CreateRow(nCurrentRow++);
+                    CreateRow(nCurrentRow++);
                 }
             }
         }
@@ -425,8 +424,8 @@ namespace EvvaVio
                 }
             }
             
-            IRow gTotolRow = CreateRow(nCurrentRow++);
-            ICell gTotalPriceCell = gTotolRow.GetCell(5);
+            IRow gTotalRow = CreateRow(nCurrentRow++);
+            ICell gTotalPriceCell = gTotalRow.GetCell(5);
             gTotalPriceCell.SetCellType(CellType.Formula);
             // F9 is hard-coded and the first data row is Excel row 10, so the sum also takes in
             // template row 9. Changing gStartRow does not move this start.
